@@ -226,5 +226,100 @@ namespace MIL1553Firm.Tests
             Assert.Equal(Cmd(6, 1, 1, 1), r.CmdWord1);
             Assert.Equal(0, api.MTSP_ReadMSG(h, 0, ref r));
         }
+        [Fact]
+        public void NoResponseAndRetryOnTheOtherBus()
+        {
+            Write(0, Cmd(5, 0, 1, 2), data: new ushort[] { 4, 5 });
+            Assert.Equal(1, api.M1553BSP_SetResponseTimeout(h, 0, 7));
+            Assert.Equal((ushort)0x9400, Run(0).BlockStatus);
+
+            api.M1553BSP_SetResponseTimeout(h, 0, 14);
+            RT_TX_MODE_STRUCT inhibit = new RT_TX_MODE_STRUCT { InhibitA = 1 };
+            api.RTSP_TxMode(h, 0, 5, ref inhibit);
+            RMSG_STRUCT r = Run(0);
+            Assert.Equal(((ushort)0x9400, (ushort)0), (r.BlockStatus, r.StatusWord1));
+
+            RETRY_CASE_STRUCT cases = new RETRY_CASE_STRUCT { NoResponse = 1 };
+            RETRY_CHANNEL_SEL_STRUCT sel = new RETRY_CHANNEL_SEL_STRUCT { FirstRetry = 0, SecondRetry = 1 };
+            api.BCSP_SetRetryCase(h, 0, ref cases);
+            api.BCSP_RetryChanSel(h, 0, ref sel);
+            api.BCSP_SetRetryNum(h, 0, 2);
+            Assert.Equal(1, api.BCSP_Retry(h, 0, 1));
+            r = Run(0);
+            Assert.Equal(((ushort)0xA100, (ushort)(5 << 11)), (r.BlockStatus, r.StatusWord1));
+            Assert.Equal(new ushort[] { 4, 5 }, RData(5, 1));
+        }
+
+        [Fact]
+        public void StopOnErrorEndsTheListAndStopsTheBc()
+        {
+            Write(0, Cmd(5, 0, 1, 1), data: new ushort[] { 1 });
+            Write(1, Cmd(9, 0, 1, 1), data: new ushort[] { 2 });     // RT 9 没有被选中
+            Write(2, Cmd(5, 0, 2, 1), data: new ushort[] { 3 });
+            STOP_ON_ERR_STRUCT stop = new STOP_ON_ERR_STRUCT { MsgError = 1 };
+            Assert.Equal(1, api.BCSP_StopOnError(h, 0, ref stop));
+            Assert.Equal((ushort)0x9400, Run(2).BlockStatus);
+            Assert.Equal(2u, api.BCSP_GetMsgCnt_Total(h, 0));
+            Assert.Equal((0, 1), (api.BCSP_IsRunning(h, 0), api.BCSP_IsMSGOver(h, 0)));
+            SMSG_STRUCT info = new SMSG_STRUCT();
+            Assert.Equal(0u, api.BCSP_GetMsgInfo(h, 0, 2, ref info));
+        }
+
+        [Fact]
+        public void StatusSetMarksTheResultWithoutError()
+        {
+            RT_STATUS_WORD_STRUCT flags = new RT_STATUS_WORD_STRUCT { Busy = 1 };
+            api.RTSP_Status_Set(h, 0, 6, ref flags);
+            Write(0, Cmd(6, 1, 1, 1));
+            Assert.Equal((ushort)0x8000, Run(0).BlockStatus);
+            STATUS_SET_STRUCT status = new STATUS_SET_STRUCT { Busy = 1 };
+            Assert.Equal(1, api.BCSP_OnStatusSet(h, 0, ref status));
+            RMSG_STRUCT r = Run(0);
+            Assert.Equal(((ushort)0x8200, (ushort)(6 << 11 | 0x0008)), (r.BlockStatus, r.StatusWord1));
+        }
+
+        [Fact]
+        public void IllegalCommandsAnswerMessageErrorAndKeepDataOnlyWhenAsked()
+        {
+            RT_Illegal_CMD_TABLE_STRUCT table = new RT_Illegal_CMD_TABLE_STRUCT { Table = new uint[64] };
+            table.Table[5 * 2 + 0] = 1u << 3;
+            table.Table[5 * 2 + 1] = 1u << 7;
+            Assert.Equal(1, api.RTSP_SetIllegalCmdTable(h, 0, ref table));
+            Assert.Equal(1, api.RTSP_IllegalCmd(h, 0, 1));
+            api.RTSP_SendMSG(h, 0, 5, 7, 1, new ushort[] { 0x77 });
+            Write(0, Cmd(5, 1, 7, 1));
+            Write(1, Cmd(5, 0, 3, 2), data: new ushort[] { 1, 2 });
+            Run(1);
+            ushort id = 0;
+            RMSG_STRUCT r = new RMSG_STRUCT();
+            api.BCSP_ReadNextMsg(h, 0, ref id, ref r);
+            Assert.Equal(((ushort)0x9000, (ushort)(5 << 11 | 0x0400), (ushort)0, (ushort)0), (r.BlockStatus, r.StatusWord1, r.WordCnt, r.Data[0]));
+            api.BCSP_ReadNextMsg(h, 0, ref id, ref r);
+            Assert.Equal(((ushort)0x9000, (ushort)(5 << 11 | 0x0400)), (r.BlockStatus, r.StatusWord1));
+            Assert.Empty(RData(5, 3));
+            Assert.Equal(0, api.RTSP_GetMsgNum_Rx_Newly(h, 0));
+
+            Assert.Equal(1, api.RTSP_RevIllegalData(h, 0, 1));
+            Run(1);
+            Assert.Equal(new ushort[] { 1, 2 }, RData(5, 3));
+            Assert.Equal(1, api.RTSP_GetMsgNum_Rx_Newly(h, 0));
+        }
+
+        [Fact]
+        public void MonitorRecordsOnlyWhatTheFilterLetsThrough()
+        {
+            MT_CMD_FILTER_TABLE_STRUCT filter = new MT_CMD_FILTER_TABLE_STRUCT { Table = new uint[64] };
+            filter.Table[6 * 2 + 1] = 1u << 1;
+            api.MTSP_SetCmdFilterTable(h, 0, ref filter);
+            api.MTSP_Start(h, 0, 1);
+            Write(0, Cmd(5, 0, 1, 1), data: new ushort[] { 3 });
+            Write(1, Cmd(6, 1, 1, 1));
+            Write(2, Cmd(6, 1, 2, 1));
+            Run(2);
+            RMSG_STRUCT r = new RMSG_STRUCT();
+            Assert.Equal(1u, api.MTSP_GetMsgNum_Newly(h, 0));
+            Assert.Equal(1, api.MTSP_ReadMSG(h, 0, ref r));
+            Assert.Equal(Cmd(6, 1, 1, 1), r.CmdWord1);
+        }
     }
 }
