@@ -94,6 +94,12 @@ static Chan *FindChan(void *h, uint8_t ch)
 #define CHAN(fail) Chan *c = FindChan(h, ch); if (!c) return fail
 #define FLAG(v) ((v) != 0)
 
+/* 状态字中的服务请求、忙、子系统、终端标志位 */
+static uint16_t StatusBits(const STATUS_SET_STRUCT *p)
+{
+    return FLAG(p->ServiceRequest) << 8 | FLAG(p->Busy) << 3 | FLAG(p->SubsystemFlag) << 2 | FLAG(p->TerminalFlag);
+}
+
 static void Push(Queue *q, uint16_t id, const RMSG_STRUCT *m)
 {
     if (q->n == 256)
@@ -500,7 +506,7 @@ int BC_StopOnError(void *h, uint8_t ch, STOP_ON_ERR_STRUCT *p)
 int BC_OnStatusSet(void *h, uint8_t ch, STATUS_SET_STRUCT *p)
 {
     CHAN(0);
-    c->bc.statusSet = FLAG(p->ServiceRequest) << 8 | FLAG(p->Busy) << 3 | FLAG(p->SubsystemFlag) << 2 | FLAG(p->TerminalFlag);
+    c->bc.statusSet = StatusBits(p);
     return 1;
 }
 
@@ -660,7 +666,7 @@ int RT_Status_Set(void *h, uint8_t ch, uint8_t RTAddr, RT_STATUS_WORD_STRUCT *p)
     CHAN(0);
     if (RTAddr > 31)
         return 0;
-    c->rt.flags[RTAddr] = FLAG(p->ServiceRequest) << 8 | FLAG(p->Busy) << 3 | FLAG(p->SubsystemFlag) << 2 | FLAG(p->TerminalFlag);
+    c->rt.flags[RTAddr] = StatusBits(p);
     return 1;
 }
 
