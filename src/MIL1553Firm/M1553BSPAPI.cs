@@ -47,7 +47,7 @@ namespace M1553BSP
 
 
         [DllImport("MIL1553B.dll", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.Cdecl)]
-        public static extern int M1553_SetResponseTimeout(IntPtr hDevice, byte ChanNo, ushort Enable);
+        public static extern int M1553_SetResponseTimeout(IntPtr hDevice, byte ChanNo, ushort TimeOut);
 
 
         [DllImport("MIL1553B.dll", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.Cdecl)]
