@@ -67,7 +67,7 @@ namespace M1553BSP
         public static extern void M1553_Set_RTC_Time(IntPtr hDevice, byte ChanNo, Int64 Time);
 
         [DllImport("MIL1553B.dll", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.Cdecl)]
-        public static extern int M1553_WorkMode(IntPtr hDevice, byte ChanNo, byte Enable);
+        public static extern int M1553_WorkMode(IntPtr hDevice, byte ChanNo, byte ModeSel);
 
         #endregion
 
